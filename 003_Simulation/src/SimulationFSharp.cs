@@ -237,9 +237,18 @@ public static partial class Program
         }
     }
 
+    public static void Main()
+    {
+        Bootstrap.EntryLauncher.Launch();
+    }
+
     [Serializable, CompilationMapping(SourceConstructFlags.ObjectType)]
     public partial class RemovableBase : ISimulationRemovable
     {
+        public void RemoveSimulation()
+        {
+            Console.WriteLine(this.GetType().Name);
+        }
     }
 
     [Serializable, CompilationMapping(SourceConstructFlags.ObjectType)]

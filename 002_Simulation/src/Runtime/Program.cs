@@ -9,6 +9,11 @@ public static class Program
     {
         get { return Runtime.Driver.MainResult; }
     }
+
+    public static void Main()
+    {
+        Runtime.Driver.Run();
+    }
 }
 
 namespace Runtime

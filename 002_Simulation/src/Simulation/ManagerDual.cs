@@ -12,6 +12,25 @@ namespace Simulation
         {
             get { return Runtime.DualRegistry.Duals; }
         }
+
+
+        public static void Add(IDual dual)
+        {
+            Duals.AddLast(dual);
+        }
+
+
+        public static void Remove(IDual dual)
+        {
+            Duals.Remove(dual);
+        }
+
+
+        public static void Flush()
+        {
+            foreach (IDual dual in Duals)
+                dual.Flush();
+        }
     }
 }
 

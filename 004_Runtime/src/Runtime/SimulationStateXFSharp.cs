@@ -37,6 +37,9 @@ namespace Runtime {
 			stateX1.Jumps[(byte)2].Add(new System.Tuple<Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, bool>, byte>(new Simulation.StateX.Main.ReturnFlagD(c), (byte)2));
 			UnitValue = null;
 		}
+		public static void Main() {
+			Initialize();
+		}
 	}
 }
 namespace Simulation.StateX {
@@ -95,6 +98,23 @@ namespace Simulation.StateX {
 			// Throws KeyNotFoundException if Current has no dictionary registered or if the name
 			// is missing for that state.
 			return CachedVarsOfState[Current][nameCachedVar].GetValue();
+		}
+		public void Update() {
+			foreach (System.Tuple<Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, bool>, S> jump in Jumps[Current]) {
+				if (jump.Item1.Invoke(null)) {
+					Next = jump.Item2;
+					return;
+				}
+			}
+			Next = Current;
+		}
+		public void Flush() {
+			Current = Next;
+			foreach (System.Collections.Generic.Dictionary<string, CachedVarOfState> cachedVarsOfState in CachedVarsOfState.Values) {
+				foreach (CachedVarOfState cachedVarOfState in cachedVarsOfState.Values) {
+					cachedVarOfState.Flush();
+				}
+			}
 		}
 	}
 }

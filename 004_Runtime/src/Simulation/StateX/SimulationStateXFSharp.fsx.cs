@@ -101,6 +101,9 @@ namespace Simulation.StateX {
 				return Runtime.SharedState.AllStates;
 			}
 		}
+		public static void Add(IStateX stateX) {
+			AllStateX.AddLast(stateX);
+		}
 	}
 }
 namespace Simulation.StateX {
