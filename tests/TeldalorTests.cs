@@ -123,8 +123,11 @@ namespace Tests {
             var form = new SimulationCSharp.Form1();
             var timer = new Timer { Interval = 2000 };
             Point centre = Point.Empty, sun = Point.Empty, earth = Point.Empty;
+            var clock = new System.Diagnostics.Stopwatch();
+            form.Load += (sender, e) => clock.Start();
             timer.Tick += (sender, e) => {
                 timer.Stop();
+                clock.Stop();
                 centre = new Point(form.Width / 2, form.Height / 2);
                 sun = form.Controls["btnSun"].Location;
                 earth = form.Controls["btnEarth"].Location;
@@ -137,6 +140,10 @@ namespace Tests {
             // It starts right above the Sun at (centre.X, centre.Y - 98) and moves to the right.
             Assert.InRange(earth.X, centre.X + 2, centre.X + 50);
             Assert.InRange(earth.Y, centre.Y - 100, centre.Y - 90);
+            // One second in the window is one week of the orbit.
+            double turned = Math.Atan2(earth.X - centre.X, centre.Y - earth.Y);
+            double weeks = clock.Elapsed.TotalSeconds * 7 * 24 * 60 * 60 / 31558149.7635456;
+            Assert.InRange(turned / (2 * Math.PI * weeks), 0.8, 1.25);
         }
     }
 }

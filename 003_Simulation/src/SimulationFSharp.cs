@@ -146,14 +146,14 @@ namespace Simulation
     public class Diff<T> : IDiff
     {
         [DefaultValue]
-        internal static FSharpFunc<T, FSharpFunc<T, T>> SubtractFunc;
+        internal FSharpFunc<T, FSharpFunc<T, T>> SubtractFunc;
         public FSharpFunc<Unit, T> FuncValue;
         public T Old;
         [DefaultValue]
         public T Difference;
         internal int InitState;
         [CompilationMapping(SourceConstructFlags.Field, 0)]
-        internal static FSharpFunc<T, FSharpFunc<T, T>> FuncSub
+        internal FSharpFunc<T, FSharpFunc<T, T>> FuncSub
         {
             get
             {
@@ -170,9 +170,7 @@ namespace Simulation
             T old = defaultValue;
             this.FuncValue = funcValue;
             this.Old = old;
-            // SubtractFunc is static, so it is shared by every Diff<T> with the same T. Each
-            // constructor overwrites it, so the last Diff<T> built decides the subtraction for all
-            // earlier ones of that T.
+            // Each Diff keeps its own subtraction.
             SubtractFunc = funcSub;
             contents.contents = this;
             this.InitState = 1;

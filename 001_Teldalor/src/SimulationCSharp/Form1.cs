@@ -68,7 +68,7 @@ namespace SimulationCSharp {
 
         // Time
         private double TScale = 1 * 7 * 24 * 60 * 60; // 1 Second => 1 Week
-        private long t1 = System.DateTime.Now.Ticks / 1000000; // s
+        private double t1 = System.DateTime.Now.Ticks / 10000000.0; // s
 
         private double dt;
         
@@ -119,9 +119,9 @@ namespace SimulationCSharp {
         
         private void Form1_Shown (object sender, EventArgs e) {
             while (!this.Exit) {
-                long ts = System.DateTime.Now.Ticks / 1000000; // s
-                // ts - t1 is a long, so Min yields 0 or 0.05, and dt is 0 or 0.05 * 604800 =
-                // 30240.
+                double ts = System.DateTime.Now.Ticks / 10000000.0; // s
+                // A step covers the real seconds since the last one, at most 0.05, so dt is at
+                // most 0.05 * 604800 = 30240.
                 this.dt = this.TScale * Math.Min(ts - this.t1, 0.05);
                 this.t1 = ts;
 
