@@ -21,14 +21,12 @@ namespace Simulation
         internal int InitState;
         public Cached(FSharpFunc<Unit, T> funcValue)
         {
-            FSharpRef<Cached<T>> contents = new FSharpRef<Cached<T>>(null);
             this.FuncValue = funcValue;
             this.Calculated = false;
-            contents.contents = this;
             this.InitState = 1;
             // Registration happens in the constructor, so every instance is stepped by the manager
             // until Remove is called. Nothing else drops the reference from the shared list.
-            ManagerCached.Cacheds.AddLast((ICached) LanguagePrimitives.IntrinsicFunctions.CheckThis<Cached<T>>(contents.contents));
+            ManagerCached.Cacheds.AddLast(this);
         }
 
         public void Remove()
@@ -89,13 +87,10 @@ namespace Simulation
         internal int InitState;
         public State(T defaultValue, FSharpFunc<T, T> funcState)
         {
-            FSharpRef<State<T>> contents = new FSharpRef<State<T>>(null);
-            T current = defaultValue;
             this.FuncState = funcState;
-            this.Current = current;
-            contents.contents = this;
+            this.Current = defaultValue;
             this.InitState = 1;
-            ManagerState.States.AddLast((IState) LanguagePrimitives.IntrinsicFunctions.CheckThis<State<T>>(contents.contents));
+            ManagerState.States.AddLast(this);
         }
 
         public void Remove()
@@ -166,15 +161,12 @@ namespace Simulation
         }
         public Diff(T defaultValue, FSharpFunc<Unit, T> funcValue, FSharpFunc<T, FSharpFunc<T, T>> funcSub)
         {
-            FSharpRef<Diff<T>> contents = new FSharpRef<Diff<T>>(null);
-            T old = defaultValue;
             this.FuncValue = funcValue;
-            this.Old = old;
+            this.Old = defaultValue;
             // Each Diff keeps its own subtraction.
             SubtractFunc = funcSub;
-            contents.contents = this;
             this.InitState = 1;
-            ManagerDiff.Diffs.AddLast((IDiff) LanguagePrimitives.IntrinsicFunctions.CheckThis<Diff<T>>(contents.contents));
+            ManagerDiff.Diffs.AddLast(this);
         }
 
         public void Remove()
@@ -205,12 +197,12 @@ namespace Simulation
             }
             // The first Update compares against the defaultValue passed to the constructor. The
             // first Difference is therefore measured from that value, not from a previous reading.
-            T local = this.FuncValue.Invoke(null);
+            T value = this.FuncValue.Invoke(null);
             // Subtracts in the order (new, old), so Difference is the current reading minus the
             // previous one. With Old = 10 and a new reading of 13, Difference becomes 3 and Old
             // becomes 13.
-            this.Difference = FSharpFunc<T, T>.InvokeFast<T>(SubtractFunc, local, this.Old);
-            this.Old = local;
+            this.Difference = FSharpFunc<T, T>.InvokeFast<T>(SubtractFunc, value, this.Old);
+            this.Old = value;
         }
     }
 }
@@ -222,10 +214,10 @@ public static partial class Program
     /// Calls RemoveSimulation through the class, base and interface references, then blocks the
     /// thread indefinitely.
     /// </summary>
-    public static void main<TArg>(TArg _arg5)
+    public static void main<TArg>(TArg unused)
     {
         RemovableDerived derived = new RemovableDerived();
-        ((RemovableBase) derived).RemoveSimulation();
+        derived.RemoveSimulation();
         RemovableBase removableBase = derived;
         removableBase.RemoveSimulation();
         ISimulationRemovable removable = derived;
@@ -330,12 +322,9 @@ namespace Bootstrap
         /// </summary>
         static ManagerLists()
         {
-            LinkedList<ICached> cachedList = new LinkedList<ICached>();
-            CachedList = cachedList;
-            LinkedList<IState> stateList = new LinkedList<IState>();
-            StateList = stateList;
-            LinkedList<IDiff> diffList = new LinkedList<IDiff>();
-            DiffList = diffList;
+            CachedList = new LinkedList<ICached>();
+            StateList = new LinkedList<IState>();
+            DiffList = new LinkedList<IDiff>();
         }
     }
 }
