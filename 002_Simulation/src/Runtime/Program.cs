@@ -30,7 +30,7 @@ namespace Runtime
             ManagerDual.Flush();
 
             // Prints the flushed value, 1, as an integer using the "%d" format.
-            Microsoft.FSharp.Core.ExtraTopLevelOperators.PrintFormat<Microsoft.FSharp.Core.FSharpFunc<System.Int32, Microsoft.FSharp.Core.Unit>>(new Microsoft.FSharp.Core.PrintfFormat<Microsoft.FSharp.Core.FSharpFunc<System.Int32, Microsoft.FSharp.Core.Unit>, TextWriter, Microsoft.FSharp.Core.Unit, Microsoft.FSharp.Core.Unit, Int32>("%d")).Invoke(d.Current);
+            ExtraTopLevelOperators.PrintFormat<FSharpFunc<int, Unit>>(new PrintfFormat<FSharpFunc<int, Unit>, TextWriter, Unit, Unit, int>("%d")).Invoke(d.Current);
             // This loop never exits, so Run never returns.
             while (true)
             {

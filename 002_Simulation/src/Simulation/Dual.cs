@@ -13,9 +13,8 @@ namespace Simulation
         /// </summary>
         public Dual(T defaultValue)
         {
-            var self = this;
             _Current = defaultValue;
-            ManagerDual.Add(self);
+            ManagerDual.Add(this);
         }
 
 
