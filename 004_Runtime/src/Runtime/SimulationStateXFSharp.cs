@@ -8,7 +8,7 @@ namespace Runtime {
 			AllStates = new System.Collections.Generic.LinkedList<Simulation.StateX.IStateX>();
 			// Creating the machine also registers it, so AllStates must already exist at this
 			// point or the registration step has nowhere to add it.
-			Simulation.StateX.StateX<byte> stateX1 = new Simulation.StateX.StateX<byte>((byte)1);
+			Simulation.StateX.StateX<byte> stateX1 = new Simulation.StateX.StateX<byte>(1);
 			int x1 = 1;
 			double x2 = 2d;
 			bool a = false;
@@ -16,25 +16,25 @@ namespace Runtime {
 			bool c = false;
 			// Cached values are looked up by the current state first and then by name, so every
 			// state that GetCachedVar may be asked about needs its own dictionary.
-			stateX1.CachedVarsOfState[(byte)1] = new System.Collections.Generic.Dictionary<string, Simulation.StateX.CachedVarOfState>();
+			stateX1.CachedVarsOfState[1] = new System.Collections.Generic.Dictionary<string, Simulation.StateX.CachedVarOfState>();
 			// x1 is passed in as a value here, so changing x1 later does not change what y1
 			// computes.
-			stateX1.CachedVarsOfState[(byte)1]["y1"] = new Simulation.StateX.CachedVarOfState(new Simulation.StateX.Main.IntPlusOne(x1));
-			stateX1.CachedVarsOfState[(byte)1]["y2"] = new Simulation.StateX.CachedVarOfState(new Simulation.StateX.Main.DoubleTimesTwo(x2));
-			stateX1.CachedVarsOfState[(byte)2] = new System.Collections.Generic.Dictionary<string, Simulation.StateX.CachedVarOfState>();
-			stateX1.CachedVarsOfState[(byte)2]["y1"] = new Simulation.StateX.CachedVarOfState(new Simulation.StateX.Main.IntPlusOneCopy(x1));
-			stateX1.CachedVarsOfState[(byte)2]["y2"] = new Simulation.StateX.CachedVarOfState(new Simulation.StateX.Main.DoubleTimesThree(x2));
+			stateX1.CachedVarsOfState[1]["y1"] = new Simulation.StateX.CachedVarOfState(new Simulation.StateX.Main.IntPlusOne(x1));
+			stateX1.CachedVarsOfState[1]["y2"] = new Simulation.StateX.CachedVarOfState(new Simulation.StateX.Main.DoubleTimesTwo(x2));
+			stateX1.CachedVarsOfState[2] = new System.Collections.Generic.Dictionary<string, Simulation.StateX.CachedVarOfState>();
+			stateX1.CachedVarsOfState[2]["y1"] = new Simulation.StateX.CachedVarOfState(new Simulation.StateX.Main.IntPlusOneCopy(x1));
+			stateX1.CachedVarsOfState[2]["y2"] = new Simulation.StateX.CachedVarOfState(new Simulation.StateX.Main.DoubleTimesThree(x2));
 			// Each state has an ordered list of (condition, target state) pairs. From state 1,
 			// flag a leads to state 2 and flag b keeps the machine in state 1.
-			stateX1.Jumps[(byte)1] = new System.Collections.Generic.List<System.Tuple<Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, bool>, byte>>();
-			stateX1.Jumps[(byte)1].Add(new System.Tuple<Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, bool>, byte>(new Simulation.StateX.Main.ReturnFlagA(a), (byte)2));
-			stateX1.Jumps[(byte)1].Add(new System.Tuple<Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, bool>, byte>(new Simulation.StateX.Main.ReturnFlagB(b), (byte)1));
-			stateX1.Jumps[(byte)2] = new System.Collections.Generic.List<System.Tuple<Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, bool>, byte>>();
+			stateX1.Jumps[1] = new System.Collections.Generic.List<System.Tuple<Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, bool>, byte>>();
+			stateX1.Jumps[1].Add(new System.Tuple<Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, bool>, byte>(new Simulation.StateX.Main.ReturnFlagA(a), 2));
+			stateX1.Jumps[1].Add(new System.Tuple<Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, bool>, byte>(new Simulation.StateX.Main.ReturnFlagB(b), 1));
+			stateX1.Jumps[2] = new System.Collections.Generic.List<System.Tuple<Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, bool>, byte>>();
 			// This condition for state 2 is built from a, not c. Both conditions read a copy of
 			// the flag taken at setup time, and since every flag is false here, neither one ever
 			// fires.
-			stateX1.Jumps[(byte)2].Add(new System.Tuple<Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, bool>, byte>(new Simulation.StateX.Main.ReturnFlagC(a), (byte)1));
-			stateX1.Jumps[(byte)2].Add(new System.Tuple<Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, bool>, byte>(new Simulation.StateX.Main.ReturnFlagD(c), (byte)2));
+			stateX1.Jumps[2].Add(new System.Tuple<Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, bool>, byte>(new Simulation.StateX.Main.ReturnFlagC(a), 1));
+			stateX1.Jumps[2].Add(new System.Tuple<Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, bool>, byte>(new Simulation.StateX.Main.ReturnFlagD(c), 2));
 			UnitValue = null;
 		}
 		public static void Main() {
